@@ -1,0 +1,285 @@
+using Solrebex.Views;
+using Newtonsoft.Json;
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace Solrebex.Shared
+{
+    #region Auth stuff
+    public class AuthParam
+    {
+        public string UserName { get; set; }
+        public string Password { get; set; }
+        public string FirstName { get; set; }
+        public string Last { get; set; }
+        public string Email { get; set; }
+        public string Source { get; set; }
+        public string SocialId { get; set; }
+        public string UserId { get; set; }
+        public string Company { get; set; }
+        public string Contact { get; set; }
+    }
+    #endregion
+
+    #region Scanning stuff
+    public class QRResult
+    {
+        public int TotalPoint { get; set; }
+        public int RedeemPoint { get; set; }
+        public string Image { get; set; }
+        public int Value { get; set; }
+        public string Description { get; set; }
+    }
+    #endregion
+
+    #region Manage Pages
+    public static class PAGES
+    {
+        public static string SURVEY = "Survey";
+        public static string DEALSMENU = "Deals";   
+        public static string SERVICEMENU = "Service";         
+    }
+    #endregion
+
+    #region Pas Menu Enum
+    public enum PASMenu
+    {
+        Low = 0,
+        Medium = 1,
+        Highest = 2
+    }
+
+    public enum PASTemp
+    {
+        Low = 38,
+        Medium = 39,
+        Highest = 40
+    }
+    #endregion
+
+    #region PATH Manage
+    public static class PATH
+    {
+        public const string DSE = "store.dse";
+        public const string AUTH = "oauth.auth";
+    }
+    #endregion  
+
+    #region COLORS
+    public static class COLORS
+    {
+        public const string TextColor = "#4fd4ee";
+        public const string TextColorPressed = "#fcfdfd";
+
+        public const string LightGrey = "#D3D3D3";
+        public const string ButtonColor = "#ff5222";
+        public const string Blue = "#4EAED7";
+        public const string White = "#FFFFFF";
+        public const string DarkGrey = "#A3A3A3";
+        public const string LightYellow = "#F9F3E1";
+        public const string Gray = "#777778";
+        public const string Red = "#DA251C";
+        public const string OffWhite = "#f0f0f0";
+        public const string LightRed = "#DC5346";
+        public const string Success = "#07BD54";
+        public const string Background = "#E7E7E7";
+
+        public const string DarkGreyRegualar = "#2B2B2B";
+        public const string RedRegular = "#BF322B";
+    }
+    #endregion
+
+    public class Apps
+    {        
+        public static INavigation Navigation { get; internal set; }
+        public static AspNetUserProfile LoginUser { get; set; }
+        public static bool IsDebug = false;
+
+        public static string APIServer = (IsDebug) ? "http://192.168.0.145:84/" : "https://api.mobileapp.example/";
+
+        public static double TOP_CONTENT_MARGIN = 115;
+        public static double BOTTOM_MARGIN = DeviceProperty.OS == "ios" ? 40 : 20;
+        public static double BUTTON_WIDTH = 150;
+        public static double TOP_MARGIN = DeviceProperty.OS == "ios" ? 50 : 35;
+        public static double BACK_BUTTON_WIDTH = 100;
+
+        public static BasePage CurrentPage { get; internal set; }
+
+        public static async void ExternalLogin(AuthParam param)
+        {
+            try
+            {                
+                CurrentPage.BusyIndicator.IsBusy = true;                
+                var username = param.UserName;
+                var password = $"{param.UserId}YOUR_EXTERNAL_LOGIN_SECRET";
+
+                param.Password = password;
+
+                var uri = $"{Apps.APIServer}token";
+                var cont = $"grant_type=password&username={WebUtility.UrlEncode(username)}&password={WebUtility.UrlEncode(password)}" + "~~FACEBOOK";
+                
+
+                var res = await Helpers.PostWebRequest(uri, cont, false, 10, false, true);
+                CurrentPage.BusyIndicator.IsBusy = false;
+                if (res == null)
+                {
+                    await DisplayAlert("Oops!", "Mohon periksa koneksi internet anda!", "OK");
+                    return;
+                }
+
+                if (res.StatusCode != HttpStatusCode.OK)
+                {
+                    var mm = res.GetResult();
+                    var _error = JsonConvert.DeserializeObject<HttpClientErrorResponse>(res.GetResult());
+
+                    if (_error.error == "Username atau password tidak sesuai.")
+                    {
+                        if (string.IsNullOrEmpty(param.UserName))
+                        {
+                            await DisplayAlert("Oops!", "Mohon maaf, pastikan anda mengizinkan aplikasi untuk mengakses email anda!", "OK");
+                            return;
+                        }
+
+                        await Navigation.PushAsync(new vwRegister(param,true));
+                    }
+                    else if (_error.error_description == "Password tidak sesuai, Silahkan klik lupa password untuk mereset password anda.")
+                    {
+                        await DisplayAlert("Oops!", "Email pada akun Facebook ini telah didaftarkan sebelumnya, silahkan login melalui email dan reset password jika diperlukan.", "OK");
+                    }
+                    else
+                        await DisplayAlert("Oops!", _error.error_description, "OK");
+
+                    return;
+                }
+
+                var res_ = res.GetResult();
+                if (!string.IsNullOrEmpty(res_))
+                {
+                    var oauth = JsonConvert.DeserializeObject<OAuthResponse>(res_);
+                    DependencyService.Get<Services.IFileOperations>().SaveStringToFile(PATH.AUTH, res_);
+                    LoginUser = JsonConvert.DeserializeObject<AspNetUserProfile>(oauth.user);
+                    if (LoginUser != null)
+                    {
+                        App.Instance.ClearNavigationThenGotoPage(new vwLogedIn());
+                    }
+                }
+            }
+            catch(Exception ex)
+            {
+
+            }            
+        }
+
+        internal static async Task<bool> Redeem(Prize a,BasePage _view)
+        {
+            try
+            {
+                var uri = $"{APIServer}api/mobile/redeemprize";
+
+                var param = new RedeemPrize()
+                {
+                    IdPrize = a.Id,
+                    Points = LoginUser.TotalPoint
+                };
+
+                _view.BusyIndicator.IsBusy = true;
+                var res = await Helpers.PostWebRequest(uri, JsonConvert.SerializeObject(param),true,20,true,true);
+                _view.BusyIndicator.IsBusy = false;
+                if (res == null)
+                {
+                    await DisplayAlert("Oops!", "Mohon periksa koneksi internet anda!", "Ok");
+                    return false;
+                }
+
+                if (res.StatusCode != HttpStatusCode.OK)
+                {
+                    if (res.StatusCode == HttpStatusCode.Unauthorized)
+                    {
+                        App.Instance.ClearNavigationThenGotoPage(new vwLogin());
+                        return false;
+                    }
+
+                    var _error = JsonConvert.DeserializeObject<HttpClientErrorResponse>(res.GetResult());
+                    await DisplayAlert("Oops!", _error.Message, "Ok");
+                    return false;
+                }
+
+                return true;
+            }
+            catch(Exception ex)
+            {
+                await DisplayAlert("Oops!", ex.Message, "OK");
+                return false;
+            }
+        }
+
+        public static async Task<bool> Register(AuthParam param)
+        {
+            try
+            {
+                var res = await Helpers.PostWebRequest($"{APIServer}api/account/register", JsonConvert.SerializeObject(param), true, 10, false, true);
+                if (res == null)
+                {
+                    await DisplayAlert("Info!", "Mohon periksa koneksi internet anda!", "OK");
+                    return false;
+                }
+
+                if (res.StatusCode != HttpStatusCode.OK)
+                {
+                    var msg = res.GetResult();
+                    var err = JsonConvert.DeserializeObject<HttpClientErrorResponse>(msg);
+                    await DisplayAlert("Info!", err.Message, "OK");
+                    return false;
+                }
+
+                return await Login(param.UserName, param.Password,false);                
+            }
+            catch(Exception ex)
+            {
+                await DisplayAlert("Info!", ex.Message, "OK");
+                return false;
+            }
+        }
+
+        public static async Task<bool> Login(string username, string password,bool external = false)
+        {
+            var uri = $"{Apps.APIServer}token";
+            var cont = $"grant_type=password&username={WebUtility.UrlEncode(username)}&password={WebUtility.UrlEncode(password)}" +
+                  (external ? "~~FACEBOOK" : "~~EMAIL");
+
+
+            var res = await Helpers.PostWebRequest(uri, cont, false, 10, false, true);
+            if (res == null)
+            {
+                await DisplayAlert("Oops!", "Mohon periksa koneksi internet anda!", "OK");
+                return false;
+            }
+
+            if (res.StatusCode != HttpStatusCode.OK)
+            {
+                var _error = JsonConvert.DeserializeObject<HttpClientErrorResponse>(res.GetResult());
+                await DisplayAlert("Oops!", _error.error_description, "OK");
+                return false;
+            }
+
+            var res_ = res.GetResult();
+            if (!string.IsNullOrEmpty(res_))
+            {
+                var oauth = JsonConvert.DeserializeObject<OAuthResponse>(res_);
+                LoginUser = JsonConvert.DeserializeObject<AspNetUserProfile>(oauth.user);
+                DependencyService.Get<Services.IFileOperations>().SaveStringToFile(PATH.AUTH, res_);
+                return true;
+            }
+            return false;
+        }
+
+        public static async Task DisplayAlert(string title,string msg,string cancel)
+        {
+            if (CurrentPage != null)
+                await CurrentPage.DisplayAlert(title, msg, cancel);            
+        }
+    }
+}
