@@ -16,7 +16,7 @@ using Solrebex.Shared;
 /// Bridges Facebook login to the shared sign-in. The most recently constructed instance is exposed
 /// through Instance so that GraphCallback and MainActivity can reach it.
 /// </summary>
-public class FBManagerAndroid : Java.Lang.Object, IFacebookCallback
+public class FBManagerAndroid : Java.Lang.Object, IFacebookCallback, Solrebex.Services.IFacebookCommand
 {
 	Activity _activity;
     Context _context;
@@ -157,6 +157,7 @@ public class GraphCallback : Java.Lang.Object, GraphRequest.IGraphJSONObjectCall
             UserName = user.OptString("email"),
             FirstName = user.OptString("first_name") + " " + user.OptString("last_name"),
             UserId = user.OptString("id"),
+            SocialId = user.OptString("id"),
             Token = FBManagerAndroid.Instance.AccessToken.Token,
             Source = "Facebook"
         };

@@ -8,33 +8,6 @@ using Xamarin.Forms;
 
 namespace Solrebex.Shared
 {
-    #region Auth stuff
-    public class AuthParam
-    {
-        public string UserName { get; set; }
-        public string Password { get; set; }
-        public string FirstName { get; set; }
-        public string Last { get; set; }
-        public string Email { get; set; }
-        public string Source { get; set; }
-        public string SocialId { get; set; }
-        public string UserId { get; set; }
-        public string Company { get; set; }
-        public string Contact { get; set; }
-    }
-    #endregion
-
-    #region Scanning stuff
-    public class QRResult
-    {
-        public int TotalPoint { get; set; }
-        public int RedeemPoint { get; set; }
-        public string Image { get; set; }
-        public int Value { get; set; }
-        public string Description { get; set; }
-    }
-    #endregion
-
     #region Manage Pages
     public static class PAGES
     {
@@ -67,30 +40,6 @@ namespace Solrebex.Shared
         public const string AUTH = "oauth.auth";
     }
     #endregion  
-
-    #region COLORS
-    public static class COLORS
-    {
-        public const string TextColor = "#4fd4ee";
-        public const string TextColorPressed = "#fcfdfd";
-
-        public const string LightGrey = "#D3D3D3";
-        public const string ButtonColor = "#ff5222";
-        public const string Blue = "#4EAED7";
-        public const string White = "#FFFFFF";
-        public const string DarkGrey = "#A3A3A3";
-        public const string LightYellow = "#F9F3E1";
-        public const string Gray = "#777778";
-        public const string Red = "#DA251C";
-        public const string OffWhite = "#f0f0f0";
-        public const string LightRed = "#DC5346";
-        public const string Success = "#07BD54";
-        public const string Background = "#E7E7E7";
-
-        public const string DarkGreyRegualar = "#2B2B2B";
-        public const string RedRegular = "#BF322B";
-    }
-    #endregion
 
     public class Apps
     {        
@@ -159,7 +108,7 @@ namespace Solrebex.Shared
                 if (!string.IsNullOrEmpty(res_))
                 {
                     var oauth = JsonConvert.DeserializeObject<OAuthResponse>(res_);
-                    DependencyService.Get<Services.IFileOperations>().SaveStringToFile(PATH.AUTH, res_);
+                    DependencyService.Get<Services.IFileOperations>().SaveStringToFile(Solrebex.PATH.AUTH, res_);
                     LoginUser = JsonConvert.DeserializeObject<AspNetUserProfile>(oauth.user);
                     if (LoginUser != null)
                     {
@@ -270,7 +219,7 @@ namespace Solrebex.Shared
             {
                 var oauth = JsonConvert.DeserializeObject<OAuthResponse>(res_);
                 LoginUser = JsonConvert.DeserializeObject<AspNetUserProfile>(oauth.user);
-                DependencyService.Get<Services.IFileOperations>().SaveStringToFile(PATH.AUTH, res_);
+                DependencyService.Get<Services.IFileOperations>().SaveStringToFile(Solrebex.PATH.AUTH, res_);
                 return true;
             }
             return false;

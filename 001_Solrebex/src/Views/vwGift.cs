@@ -43,7 +43,7 @@ namespace Solrebex.Views
             var url = string.Format("{0}api/mobile/prizes", Apps.APIServer);
 
             BusyIndicator.IsBusy = true;
-            var res = await Helpers.GetWebRequest(url, 20, isLiveServer: true);
+            var res = await Helpers.GetWebRequest(url, 20, requireAuth: true);
             BusyIndicator.IsBusy = false;
             if (res == null)
             {

@@ -32,8 +32,9 @@ namespace Solrebex.Views
             SetAppContent(sl);
             SetActiveMenu("\uF015");
             // Loading starts from the constructor, not OnAppearing, so returning to this page does
-            // not refetch; the loadData flag is stored but this call ignores it.
-            LoadData();
+            // not refetch; vwHome(false) is built only to carry a scanner and loads nothing.
+            if (loadData)
+                LoadData();
         }
 
         protected override void OnAppearing()
@@ -50,7 +51,7 @@ namespace Solrebex.Views
             var url = string.Format("{0}api/mobile/products", Apps.APIServer);
 
             BusyIndicator.IsBusy = true;
-            var res = await Helpers.GetWebRequest(url, 20, isLiveServer: true);
+            var res = await Helpers.GetWebRequest(url, 20, requireAuth: true);
             BusyIndicator.IsBusy = false;
             if (res == null)
             {

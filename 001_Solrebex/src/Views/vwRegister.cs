@@ -12,11 +12,11 @@ namespace Solrebex.Views
             {
                 Children =
                 {
-                    e_email = new CustomEntry() {  Label = "Email"},
-                    e_password = new CustomEntry() { Label = "Password"},
-                    e_name = new CustomEntry() { Label = "Nama Lengkap"},
-                    e_phone = new CustomEntry() {  Label = "Nomor HP"},
-                    e_company = new CustomEntry () { Label = "Perusahaan (Opsional)"},
+                    (e_email = new CustomEntry() {  Label = "Email"}),
+                    (e_password = new CustomEntry() { Label = "Password"}),
+                    (e_name = new CustomEntry() { Label = "Nama Lengkap"}),
+                    (e_phone = new CustomEntry() {  Label = "Nomor HP"}),
+                    (e_company = new CustomEntry () { Label = "Perusahaan (Opsional)"}),
                     new CustomButton("")
                     {
                         Text = "REGISTER",Command = new Command( async () =>

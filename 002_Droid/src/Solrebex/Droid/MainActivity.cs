@@ -54,7 +54,7 @@ namespace Solrebex.Droid
 
             // Created after the activity exists because it needs an Activity for the login UI and
             // sets FBManagerAndroid.Instance.
-            new FBManagerAndroid(this);
+            Xamarin.Forms.DependencyService.RegisterSingleton<Solrebex.Services.IFacebookCommand>(new FBManagerAndroid(this));
 
             HideSystemUI();
         }
