@@ -119,9 +119,32 @@ namespace Xamarin.Forms
 
             public void QuitApplication() => (context as Activity)?.Finish();
 
-            // No animations and no isolated storage on this device.
+            public IIsolatedStorageFile GetUserStoreForApplication() =>
+                new IsolatedStorage(System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication());
+
+            // No animations on this device.
             public Ticker CreateTicker() => throw new NotSupportedException();
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        }
+
+        class IsolatedStorage : IIsolatedStorageFile
+        {
+            readonly System.IO.IsolatedStorage.IsolatedStorageFile store;
+            public IsolatedStorage(System.IO.IsolatedStorage.IsolatedStorageFile store) { this.store = store; }
+
+            public Task CreateDirectoryAsync(string path)
+            {
+                store.CreateDirectory(path);
+                return Task.CompletedTask;
+            }
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(store.DirectoryExists(path));
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(store.FileExists(path));
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(store.GetLastWriteTime(path));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) =>
+                Task.FromResult<Stream>(store.OpenFile(path, mode, access));
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+                Task.FromResult<Stream>(store.OpenFile(path, mode, access, share));
         }
     }
 }

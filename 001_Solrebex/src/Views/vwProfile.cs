@@ -65,7 +65,7 @@ namespace Solrebex.Views
                     };
                     BusyIndicator.IsBusy = true;
                     var res = await Helpers.PostWebRequest(
-                        url, JsonConvert.SerializeObject(param), true);
+                        url, JsonConvert.SerializeObject(param), true, requireAuth: true);
                     BusyIndicator.IsBusy = false;
                     if (res == null)
                     {

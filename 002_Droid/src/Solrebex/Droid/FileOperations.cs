@@ -98,9 +98,9 @@ namespace Solrebex.Droid
             }
         }
 
-        public string GetPersonalDirectory() => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+        public string GetPersonalDirectory() => Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
 
-        public string GetCameraDirectory() => Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
+        public string GetCameraDirectory() => Environment.GetFolderPath(Environment.SpecialFolder.MyPictures, Environment.SpecialFolderOption.Create);
 
         // No file picker on this device.
         public string BrowseFile() => null;
