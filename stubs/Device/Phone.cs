@@ -74,12 +74,13 @@ public sealed class Phone : IDevice
         Show(line);
     }
 
-    /// <summary>Runs the main looper until its queue is empty and no request is under way.</summary>
+    /// <summary>Runs the main looper until no message has come for 100 ms (a request or a task
+    /// starts within that) and no request or background work is under way.</summary>
     public void Settle()
     {
         var deadline = DateTime.UtcNow.AddSeconds(30);
         while (DateTime.UtcNow < deadline)
-            if (!Looper.MainLooper.RunOnce(TimeSpan.FromMilliseconds(50)) && Volatile.Read(ref activeRequests) <= 0)
+            if (!Looper.MainLooper.RunOnce(TimeSpan.FromMilliseconds(100)) && Volatile.Read(ref activeRequests) <= 0 && ThreadPool.PendingWorkItemCount == 0)
                 return;
         throw new TimeoutException("the app did not settle");
     }
