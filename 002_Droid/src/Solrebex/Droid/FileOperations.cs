@@ -45,15 +45,15 @@ namespace Solrebex.Droid
             }
         }
 
-        public Task<string> ReadFile(string filename)
+        public async Task<string> ReadFile(string filename)
         {
             try
             {
-                return Task.FromResult(File.Exists(filename) ? File.ReadAllText(filename) : "");
+                return File.Exists(filename) ? await File.ReadAllTextAsync(filename) : "";
             }
             catch (Exception)
             {
-                return Task.FromResult("");
+                return "";
             }
         }
 
