@@ -38,9 +38,9 @@ public static class ApiServer
 
         IResult Error(string message) => Results.BadRequest(new { Message = message });
 
-        app.MapPost("/token", (HttpRequest request) =>
+        app.MapPost("/token", async (HttpRequest request) =>
         {
-            var form = request.Form;
+            var form = await request.ReadFormAsync();
             var password = form["password"].ToString();
             foreach (var suffix in new[] { "~~EMAIL", "~~FACEBOOK" })
                 if (password.EndsWith(suffix))
