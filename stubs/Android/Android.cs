@@ -46,7 +46,6 @@ namespace Org.Json
         readonly JsonObject values;
         public JSONObject(JsonObject values) { this.values = values; }
         public string OptString(string name) => values[name]?.ToString() ?? "";
-        public override string ToString() => values.ToJsonString();
     }
 }
 
@@ -176,7 +175,6 @@ namespace Android.Content.PM
 
     public class PackageInfo
     {
-        public string PackageName { get; set; }
         public Signature[] Signatures { get; set; }
     }
 
@@ -191,7 +189,6 @@ namespace Android.Content.PM
                 throw new InvalidOperationException("package not found: " + packageName);
             return new PackageInfo
             {
-                PackageName = packageName,
                 Signatures = flags.HasFlag(PackageInfoFlags.Signatures) ? new[] { new Signature(certificate) } : null
             };
         }
@@ -296,7 +293,6 @@ namespace Android.App
 
         public Android.Content.Res.Resources Resources { get; } = new Android.Content.Res.Resources();
         public Android.Views.Window Window { get; } = new Android.Views.Window();
-        public bool IsFinishing { get; private set; }
 
         protected internal virtual void OnCreate(Bundle savedInstanceState) { }
         protected internal virtual void OnResume() { }
@@ -314,11 +310,7 @@ namespace Android.App
             resultData = data;
         }
 
-        public virtual void Finish()
-        {
-            IsFinishing = true;
-            ActivityThread.Finish(this);
-        }
+        public virtual void Finish() => ActivityThread.Finish(this);
 
         internal void DeliverResult() => caller.OnActivityResult(requestCode, resultCode, resultData);
     }

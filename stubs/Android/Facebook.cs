@@ -19,8 +19,8 @@ namespace Xamarin.Facebook
 {
     public static class FacebookSdk
     {
-        public static bool IsInitialized { get; private set; }
-        public static void SdkInitialize(Context context) => IsInitialized = true;
+        // Nothing to set up: the sign-in screen and the accounts live on this device.
+        public static void SdkInitialize(Context context) { }
     }
 
     public interface IFacebookCallback
@@ -53,13 +53,7 @@ namespace Xamarin.Facebook
         public string UserId { get; }
     }
 
-    public class Profile : Java.Lang.Object
-    {
-        public static Profile CurrentProfile { get; internal set; }
-        public string Id { get; internal set; }
-        public string FirstName { get; internal set; }
-        public string LastName { get; internal set; }
-    }
+    public class Profile : Java.Lang.Object { }
 
     public interface ICallbackManager
     {
@@ -101,11 +95,7 @@ namespace Xamarin.Facebook
         }
     }
 
-    public class GraphResponse : Java.Lang.Object
-    {
-        internal GraphResponse(JSONObject json) { JSONObject = json; }
-        public JSONObject JSONObject { get; }
-    }
+    public class GraphResponse : Java.Lang.Object { }
 
     public class GraphRequest : Java.Lang.Object
     {
@@ -143,7 +133,7 @@ namespace Xamarin.Facebook
                 foreach (var field in fields.Where(account.ContainsKey))
                     me[field] = account[field].GetValue<string>();
                 var json = new JSONObject(me);
-                looper.Post(() => callback.OnCompleted(json, new GraphResponse(json)));
+                looper.Post(() => callback.OnCompleted(json, new GraphResponse()));
             });
         }
     }
@@ -191,17 +181,9 @@ namespace Xamarin.Facebook.Login
                     ["first_name"] = data.GetStringExtra("first_name"), ["last_name"] = data.GetStringExtra("last_name")
                 };
                 AccessToken.CurrentAccessToken = new AccessToken(id);
-                Profile.CurrentProfile = new Profile
-                {
-                    Id = id, FirstName = data.GetStringExtra("first_name"), LastName = data.GetStringExtra("last_name")
-                };
                 callback.OnSuccess(new LoginResult(AccessToken.CurrentAccessToken));
             };
 
-        public void LogOut()
-        {
-            AccessToken.CurrentAccessToken = null;
-            Profile.CurrentProfile = null;
-        }
+        public void LogOut() => AccessToken.CurrentAccessToken = null;
     }
 }
