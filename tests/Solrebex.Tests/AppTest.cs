@@ -69,5 +69,23 @@ public abstract class AppTest
         Tap("REGISTER");
     }
 
+    /// <summary>A fresh start, a new account, and LEWATI to the news page.</summary>
+    protected void StartOnHome()
+    {
+        Start();
+        SignUp(NewEmail());
+        Tap("LEWATI");
+    }
+
+    /// <summary>A fresh start and a new account with the 25 points of BOOTH-A, on the news page.</summary>
+    protected void StartWithPoints()
+    {
+        Start();
+        SignUp(NewEmail());
+        Tap("SCAN QR CODE");
+        ScanPoints();
+        Tap("LANJUT");
+    }
+
     protected void ScanPoints() => Phone.Scan("{\"Code\":\"BOOTH-A\",\"Name\":\"Booth A\",\"Point\":25}");
 }

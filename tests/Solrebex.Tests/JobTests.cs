@@ -81,9 +81,7 @@ public class JobTests : AppTest
         Tap("SIGNUP DENGAN EMAIL");
         Tap("LUPA PASSWORD?");
         Assert.Equal("[browser] " + Api + "forgotpassword", LastEvent);
-        Start();
-        SignUp(NewEmail());
-        Tap("LEWATI");
+        StartOnHome();
         Tap("icon Profile");
         Phone.Events.Clear();
         Tap("RESET PASSWORD");
@@ -113,9 +111,7 @@ public class JobTests : AppTest
     [Fact]
     public Task Job08_ReadTheNews() => OnPhone(() =>
     {
-        Start();
-        SignUp(NewEmail());
-        Tap("LEWATI");
+        StartOnHome();
         var cards = Lines.Where(l => l.Contains("] card: ")).ToList();
         Assert.Equal(2, cards.Count);
         Assert.Contains("Selmedor hadir di pameran otomotif | ", cards[0]);
@@ -150,11 +146,7 @@ public class JobTests : AppTest
     [Fact]
     public Task Job10_SeeTheGiftsAndOnesPoints() => OnPhone(() =>
     {
-        Start();
-        SignUp(NewEmail());
-        Tap("SCAN QR CODE");
-        ScanPoints();
-        Tap("LANJUT");
+        StartWithPoints();
         Tap("icon Gift");
         Assert.Equal("vwGift", PageName);
         Assert.Equal(new[] { "Sisa Poin", "25", "Poin terpakai : 0" }, Lines.Skip(1).Take(3));
@@ -166,11 +158,7 @@ public class JobTests : AppTest
     [Fact]
     public Task Job11_RedeemAGift() => OnPhone(() =>
     {
-        Start();
-        SignUp(NewEmail());
-        Tap("SCAN QR CODE");
-        ScanPoints();
-        Tap("LANJUT");
+        StartWithPoints();
         Tap("icon Gift");
         Tap("REDEEM");
         Assert.Equal("vwScanningRedeem", PageName);
@@ -188,9 +176,7 @@ public class JobTests : AppTest
     [Fact]
     public Task Job12_VisitTheFacebookPage() => OnPhone(() =>
     {
-        Start();
-        SignUp(NewEmail());
-        Tap("LEWATI");
+        StartOnHome();
         Tap("icon FaceBook");
         Assert.Equal("vwFb", PageName);
         Tap("KUNJUNGI");
@@ -200,9 +186,7 @@ public class JobTests : AppTest
     [Fact]
     public Task Job13_EditTheProfile() => OnPhone(() =>
     {
-        Start();
-        SignUp(NewEmail());
-        Tap("LEWATI");
+        StartOnHome();
         Tap("icon Profile");
         Type("Nama Lengkap", "Gita");
         Type("Nomor HP", "0899");
@@ -219,9 +203,7 @@ public class JobTests : AppTest
     [Fact]
     public Task Job14_LogOut() => OnPhone(() =>
     {
-        Start();
-        SignUp(NewEmail());
-        Tap("LEWATI");
+        StartOnHome();
         Tap("icon Profile");
         Tap("LOGOUT");
         Assert.Equal("vwIntro", PageName);
@@ -233,9 +215,7 @@ public class JobTests : AppTest
     [Fact]
     public Task Job15_MoveBetweenPagesWithTheBottomBar() => OnPhone(() =>
     {
-        Start();
-        SignUp(NewEmail());
-        Tap("LEWATI");
+        StartOnHome();
         foreach (var (icon, page) in new[] { ("FaceBook", "vwFb"), ("Gift", "vwGift"), ("Profile", "vwProfile"), ("Home", "vwHome"), ("QrCode", "vwScanning") })
         {
             Tap("icon " + icon);

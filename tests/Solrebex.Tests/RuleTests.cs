@@ -79,9 +79,7 @@ public class RuleTests : AppTest
     [Fact]
     public Task GiftItemRefusesGreyedAndTooExpensiveGiftsAndPointsNeverShowBelowZero() => OnPhone(() =>
     {
-        Start();
-        SignUp(NewEmail());
-        Tap("LEWATI");
+        StartOnHome();
         Tap("icon Gift");
         Phone.Events.Clear();
         Tap("(REDEEM, grey)");
@@ -168,16 +166,12 @@ public class RuleTests : AppTest
     [Fact]
     public Task ARefusedOrMissingTokenSendsGiftsToLoginAndHomeToIntro() => OnPhone(() =>
     {
-        Start();
-        SignUp(NewEmail());
-        Tap("LEWATI");
+        StartOnHome();
         File.WriteAllText(AuthFile, "");
         Tap("icon Gift");
         Assert.Equal("vwLogin", PageName);
 
-        Start();
-        SignUp(NewEmail());
-        Tap("LEWATI");
+        StartOnHome();
         File.WriteAllText(AuthFile, "{\"access_token\":\"refused\"}");
         Tap("icon Gift");
         Assert.Equal("[alert] Oops! Mohon periksa koneksi internet anda! [OK]", LastEvent);
