@@ -67,8 +67,8 @@ public class FBManagerAndroid : Java.Lang.Object, IFacebookCallback, Solrebex.Se
     }
 
 	/// <summary>
-	/// Starts the login flow and registers this object for its result. SetActivityResult depends on
-	/// the callback manager created here, so this must run before any result is forwarded.
+	/// Starts the login flow and registers this object for its result. SetActivityResult passes
+	/// results on only to the callback manager created here; before it, they are ignored.
 	/// </summary>
 	public void Authorize()
 	{
@@ -80,8 +80,9 @@ public class FBManagerAndroid : Java.Lang.Object, IFacebookCallback, Solrebex.Se
 
     public void SetActivityResult(int requestCode, int resultCode, Intent data)
     {
-        // Results without an Intent are ignored, so the callback manager never sees them.
-        if (data != null)
+        // Results without an Intent, or before Authorize created the callback manager, are
+        // ignored.
+        if (data != null && mCallBackManager != null)
             mCallBackManager.OnActivityResult(requestCode, resultCode, data);
     }
 
@@ -144,7 +145,7 @@ public class FBManagerAndroid : Java.Lang.Object, IFacebookCallback, Solrebex.Se
 
 /// <summary>
 /// Receives the profile and passes it, together with the current token, to the shared external
-/// login.
+/// login. A failed request brings no profile and shows the same alert as a failed sign-in.
 /// </summary>
 public class GraphCallback : Java.Lang.Object, GraphRequest.IGraphJSONObjectCallback
 {
@@ -152,6 +153,12 @@ public class GraphCallback : Java.Lang.Object, GraphRequest.IGraphJSONObjectCall
 
     public void OnCompleted(JSONObject user, GraphResponse response)
     {
+        if (user == null)
+        {
+            Apps.DisplayAlert("Oops!", "Pastikan anda terhubung dengan internet. Silahkan coba lagi!", "OK");
+            return;
+        }
+
         auth = new AuthParam
         {
             UserName = user.OptString("email"),

@@ -1,4 +1,7 @@
+using Android.Content;
+using Solrebex.Droid;
 using Solrebex.Shared;
+using Xamarin.Facebook;
 using Xamarin.Forms;
 
 /// <summary>One test for each job of the app, started from its launcher activity.</summary>
@@ -54,6 +57,12 @@ public class JobTests : AppTest
     {
         var email = NewEmail();
         Start();
+        // Another activity's result before any sign-in, and a profile request that fails (no user).
+        Phone.Input(() => MainActivity.Instance.StartActivityForResult(new Intent(MainActivity.Instance, typeof(FacebookActivity)), 1));
+        Phone.Input(Phone.FacebookScreen.Cancel);
+        Phone.Input(() => new GraphCallback().OnCompleted(null, new GraphResponse()));
+        Assert.Equal("[alert] Oops! Pastikan anda terhubung dengan internet. Silahkan coba lagi! [OK]", LastEvent);
+        Assert.Equal("vwIntro", PageName);
         Tap("LANJUT DENGAN FACEBOOK");
         Phone.Input(() => Phone.FacebookScreen.LogIn(email, "Fajar", "Nugroho"));
         Assert.Equal("vwRegister", PageName);
