@@ -150,21 +150,24 @@ namespace Solrebex
                     if (imgData == null)
                         return null;
 
-                    var form = new MultipartFormDataContent();
-                    // The field name and file name are quoted by hand, so the multipart header
-                    // carries them in quotes.
-                    form.Add(imgData.Content, "\"file\"", $"\"{imgData.FileName}\"");
-                    if (!string.IsNullOrEmpty(dest)) form.Add(new StringContent(dest), "idproject");
+                    // Disposing the form closes the file stream it carries.
+                    using (var form = new MultipartFormDataContent())
+                    {
+                        // The field name and file name are quoted by hand, so the multipart header
+                        // carries them in quotes.
+                        form.Add(imgData.Content, "\"file\"", $"\"{imgData.FileName}\"");
+                        if (!string.IsNullOrEmpty(dest)) form.Add(new StringContent(dest), "idproject");
 
-                    handler.Timeout = TimeSpan.FromSeconds(timeout);
-                    var res = await handler.PostAsync(url, form);
-                    if (res.IsSuccessStatusCode)
-                    {
-                        return res;
-                    }
-                    else
-                    {
-                        return null;
+                        handler.Timeout = TimeSpan.FromSeconds(timeout);
+                        var res = await handler.PostAsync(url, form);
+                        if (res.IsSuccessStatusCode)
+                        {
+                            return res;
+                        }
+                        else
+                        {
+                            return null;
+                        }
                     }
                 }
             }

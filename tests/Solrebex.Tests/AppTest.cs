@@ -1,4 +1,7 @@
 using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
 using Solrebex.Shared;
 using Xamarin.Forms;
 
@@ -87,5 +90,24 @@ public abstract class AppTest
         Tap("LANJUT");
     }
 
-    protected void ScanPoints() => Phone.Scan("{\"Code\":\"BOOTH-A\",\"Name\":\"Booth A\",\"Point\":25}");
+    protected const string PointsCode = "{\"Code\":\"BOOTH-A\",\"Name\":\"Booth A\",\"Point\":25}";
+    protected void ScanPoints() => Phone.Scan(PointsCode);
+
+    /// <summary>The camera reports text twice before the page's handler for the first has run.</summary>
+    protected void ScanTwice(string text)
+    {
+        var scanner = Phone.Scanner;
+        Phone.Input(() => { scanner.Scan(text); scanner.Scan(text); });
+    }
+
+    /// <summary>A server that answers every request with 400 and this body, and its address.</summary>
+    protected static string Refusing(string body)
+    {
+        var builder = WebApplication.CreateBuilder(new[] { "--urls", "http://127.0.0.1:0" });
+        builder.Logging.ClearProviders();
+        var server = builder.Build();
+        server.Run(context => { context.Response.StatusCode = 400; return context.Response.WriteAsync(body); });
+        server.StartAsync().GetAwaiter().GetResult();
+        return server.Urls.First().TrimEnd('/') + "/";
+    }
 }

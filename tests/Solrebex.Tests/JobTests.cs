@@ -141,8 +141,9 @@ public class JobTests : AppTest
         Tap("SCAN QR CODE");
         Tap("icon Bulb");
         Assert.True(Phone.Scanner.IsTorchOn);
-        ScanPoints();
+        ScanTwice(PointsCode);
         Assert.Equal("vwQRCodeInfo", PageName);
+        Assert.DoesNotContain(Phone.Events, e => e.StartsWith("[alert]"));
         Assert.True(Shows("POIN TERKUMPUL : 25"));
         Tap("LANJUT");
         Assert.Equal("vwHome", PageName);
@@ -171,7 +172,13 @@ public class JobTests : AppTest
         Tap("icon Gift");
         Tap("REDEEM");
         Assert.Equal("vwScanningRedeem", PageName);
+        Apps.APIServer = "http://127.0.0.1:9/"; // no connection: the user stays and scans again
         Phone.Scan("STAFF-01");
+        Assert.Equal("[alert] Oops! Mohon periksa koneksi internet anda! [OK]", LastEvent);
+        Apps.APIServer = Api;
+        Tap("icon Bulb");
+        Assert.True(Phone.Scanner.IsTorchOn);
+        ScanTwice("STAFF-01");
         Assert.Equal("vwRedeemSuccess", PageName);
         Assert.True(Shows("Sukses meredeem Topi Selmedor!"));
         Tap("SELESAI");
@@ -200,6 +207,14 @@ public class JobTests : AppTest
         Type("Nama Lengkap", "Gita");
         Type("Nomor HP", "0899");
         Type("Perusahaan (Opsional)", "PT Maju");
+        foreach (var body in new[] { "", "<html>Bad Request</html>" })
+        {
+            Apps.APIServer = Refusing(body);
+            Tap("SIMPAN PERUBAHAN");
+            Assert.Equal("[alert] Oops! Bad Request [OK]", LastEvent);
+            Assert.Equal("vwProfile", PageName);
+        }
+        Apps.APIServer = Api;
         Tap("SIMPAN PERUBAHAN");
         Assert.Equal("[alert] Sukses! Data telah disimpan [OK]", LastEvent);
         Assert.Equal("vwHome", PageName);

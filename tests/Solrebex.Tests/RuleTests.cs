@@ -117,6 +117,10 @@ public class RuleTests : AppTest
         Type("Password", "salah");
         Tap("LOGIN");
         Assert.Equal("[alert] Oops! Password tidak sesuai, Silahkan klik lupa password untuk mereset password anda. [OK]", LastEvent);
+        Apps.APIServer = Refusing("");
+        Tap("LOGIN");
+        Assert.Equal("[alert] Oops! Bad Request [OK]", LastEvent);
+        Apps.APIServer = Api;
         Assert.Equal("vwLogin", PageName);
 
         Tap("REGISTER");
@@ -131,6 +135,17 @@ public class RuleTests : AppTest
         Phone.Input(() => Phone.FacebookScreen.LogIn(email, "Ani", "X"));
         Assert.StartsWith("[alert] Oops! Email pada akun Facebook ini telah didaftarkan sebelumnya", LastEvent);
         Assert.Equal("vwIntro", PageName);
+    });
+
+    [Fact]
+    public Task APopupShowsOnThePageUntilClosed() => OnPhone(() =>
+    {
+        Start();
+        var page = (BasePage)Phone.Page;
+        Phone.Input(() => page.ShowPopup(new Label { Text = "Popup" }));
+        Assert.True(Shows("Popup"));
+        Phone.Input(page.ClosePopup);
+        Assert.False(Shows("Popup"));
     });
 
     [Fact]

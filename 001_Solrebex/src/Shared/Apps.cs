@@ -118,7 +118,7 @@ namespace Solrebex.Shared
             }
             catch(Exception ex)
             {
-
+                await DisplayAlert("Oops!", ex.Message, "OK");
             }            
         }
 
@@ -209,8 +209,10 @@ namespace Solrebex.Shared
 
             if (res.StatusCode != HttpStatusCode.OK)
             {
-                var _error = JsonConvert.DeserializeObject<HttpClientErrorResponse>(res.GetResult());
-                await DisplayAlert("Oops!", _error.error_description, "OK");
+                // A refusal whose body is empty or not JSON shows the status's reason.
+                HttpClientErrorResponse _error = null;
+                try { _error = JsonConvert.DeserializeObject<HttpClientErrorResponse>(res.GetResult()); } catch (JsonException) { }
+                await DisplayAlert("Oops!", _error?.error_description ?? res.ReasonPhrase, "OK");
                 return false;
             }
 

@@ -75,6 +75,7 @@ namespace Solrebex.Views
             }
 
             g_main.Children.Add(g_content);
+            g_main.Children.Add(g_popup);
             // Added last so the busy indicator draws above the content.
             g_main.Children.Add(BusyIndicator);
 
@@ -89,7 +90,6 @@ namespace Solrebex.Views
         public void ShowPopup(View popup)
         {
             this.g_popup.IsVisible = true;
-            // g_popup is never added to g_main, so shown popups are not in the visual tree.
             this.g_popup.Children.Add(popup);
         }
 

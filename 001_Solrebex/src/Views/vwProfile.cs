@@ -46,12 +46,6 @@ namespace Solrebex.Views
                     {
                         return;
                     }
-                    // The shared login user is updated before the request, so a failed save still
-                    // leaves the new values in memory.
-                    Apps.LoginUser.FirstName = e_name.Text;
-                    Apps.LoginUser.Contact = e_phone.Text;
-                    Apps.LoginUser.Company = e_company.Text;
-
                     var url = string.Format("{0}api/account/profile", Apps.APIServer);
 
 
@@ -76,11 +70,17 @@ namespace Solrebex.Views
                     if (res.StatusCode != HttpStatusCode.OK)
                     {
                         var result = res.GetResult();
-                        var jsonError = JsonConvert.DeserializeObject<HttpClientErrorResponse>(res.GetResult());
+                        // A refusal whose body is empty or not JSON shows the status's reason.
+                        HttpClientErrorResponse jsonError = null;
+                        try { jsonError = JsonConvert.DeserializeObject<HttpClientErrorResponse>(result); } catch (JsonException) { }
 
-                        await Apps.DisplayAlert("Oops!", jsonError.Message, "OK");
+                        await Apps.DisplayAlert("Oops!", jsonError?.Message ?? res.ReasonPhrase, "OK");
                         return;
                     }
+                    // The shared login user takes the new values only once the server has kept them.
+                    Apps.LoginUser.FirstName = e_name.Text;
+                    Apps.LoginUser.Contact = e_phone.Text;
+                    Apps.LoginUser.Company = e_company.Text;
                     var result2 = res.GetResult();
                     await Apps.DisplayAlert(MESSAGE.TITLE_SUCCESS, "Data telah disimpan", "OK");
                     // After saving, the stack is cleared and a fresh home page is built, which

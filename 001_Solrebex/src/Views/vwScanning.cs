@@ -26,8 +26,9 @@ namespace Solrebex.Views
             zxing.IsScanning = true;
             Device.StartTimer(new TimeSpan(0, 0, 0, 5, 0), () =>
             {
-                if (zxing == null)
-                    return true;
+                // Ends once the scanner has read a code or the page is no longer in front.
+                if (zxing == null || Apps.CurrentPage != this)
+                    return false;
 
                 if (zxing.IsScanning)
                     zxing.AutoFocus();
@@ -37,6 +38,9 @@ namespace Solrebex.Views
             zxing.OnScanResult += (result) =>
                 Device.BeginInvokeOnMainThread(async () =>
                 {
+                    // A code reported again before the first report stopped the scanner is dropped.
+                    if (zxing == null)
+                        return;
 
                     zxing.IsAnalyzing = false;
                     zxing.IsScanning = false;

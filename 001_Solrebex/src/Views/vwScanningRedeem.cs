@@ -29,6 +29,9 @@ namespace Solrebex.Views
             zxing.IsScanning = true;
             Device.StartTimer(new TimeSpan(0, 0, 0, 3, 0), () =>
             {
+                // Ends once the page is no longer in front; while a code is checked it waits.
+                if (Apps.CurrentPage != this)
+                    return false;
                 if (zxing == null)
                     return true;
 
@@ -40,7 +43,17 @@ namespace Solrebex.Views
             zxing.OnScanResult += (result) =>
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    
+                    // A code reported again before the first report stopped the scanner is dropped.
+                    var scanner = zxing;
+                    if (scanner == null)
+                        return;
+                    // Where an attempt fails the user stays on this page and scans again.
+                    void ScanAgain()
+                    {
+                        zxing = scanner;
+                        zxing.IsVisible = zxing.IsScanning = zxing.IsAnalyzing = true;
+                    }
+
                     zxing.IsAnalyzing = false;
                     zxing.IsScanning = false;
                     zxing.IsVisible = false;
@@ -60,6 +73,7 @@ namespace Solrebex.Views
                         if (res == null)
                         {
                             await DisplayAlert("Oops!", "Mohon periksa koneksi internet anda!", "OK");
+                            ScanAgain();
                             return;
                         }
                         if (res.StatusCode != HttpStatusCode.OK)
@@ -76,11 +90,13 @@ namespace Solrebex.Views
                             Apps.LoginUser.RedeemPoint += _prize.Points.GetValueOrDefault(); // sum up redeem values
                             await this.NavigateTo(new vwRedeemSuccess(_prize));
                         }
-                            
+                        else
+                            ScanAgain();
                     }
                     catch (Exception ex)
                     {
                         await DisplayAlert("Oops!", "Invalid Format!", "OK");
+                        ScanAgain();
                     }                    
                 });
 
