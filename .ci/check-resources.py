@@ -1,9 +1,9 @@
 #!/usr/bin/env python3
-"""Compiles 002_Droid's Android resources with Debian's aapt, as Xamarin.Android does (file names
+"""Compiles Solrebex.Droid's Android resources with Debian's aapt, as Xamarin.Android does (file names
 lower-cased), and checks that Resources/Resource.designer.cs holds the ids aapt assigns."""
 import os, re, shutil, subprocess, sys, tempfile
 
-root = os.path.join(os.path.dirname(os.path.abspath(__file__)), '..', '002_Droid')
+root = os.path.join(os.path.dirname(os.path.abspath(__file__)), '..', 'Solrebex.Droid')
 res = os.path.join(root, 'Resources')
 with tempfile.TemporaryDirectory() as tmp:
     src, gen = os.path.join(tmp, 'res'), os.path.join(tmp, 'gen')

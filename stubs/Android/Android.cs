@@ -1,4 +1,4 @@
-// Stand-in for the Android API (Mono.Android) with only the members that 002_Droid and the other
+// Stand-in for the Android API (Mono.Android) with only the members that Solrebex.Droid and the other
 // stand-ins call. ActivityThread, Looper and IDevice take the place of the operating system: the
 // console device in stubs/Device supplies the screen, the permission prompt, the browser and the
 // dialogs, and pumps the main looper.
