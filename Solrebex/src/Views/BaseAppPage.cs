@@ -43,11 +43,11 @@ namespace Solrebex.Views
             g_appBottom.ColumnDefinitions.Add(new ColumnDefinition());
 
             // Glyph strings must match those passed to SetActiveMenu.
-            g_appBottom.Children.Add(btn_home = new FontIcon("\uf015", 45), 0, 0);
-            g_appBottom.Children.Add(btn_fb = new FontIcon("\uf230", 45), 1, 0);
-            g_appBottom.Children.Add(btn_qrcode = new FontIcon("\uf029", 45), 2, 0);
-            g_appBottom.Children.Add(btn_gift = new FontIcon("\uF06B", 45), 3, 0);
-            g_appBottom.Children.Add(btn_profile = new FontIcon("\uF007", 45), 4, 0);
+            g_appBottom.Children.Add(btn_home = new FontIcon(ICONS.Home, 45), 0, 0);
+            g_appBottom.Children.Add(btn_fb = new FontIcon(ICONS.FaceBook, 45), 1, 0);
+            g_appBottom.Children.Add(btn_qrcode = new FontIcon(ICONS.QrCode, 45), 2, 0);
+            g_appBottom.Children.Add(btn_gift = new FontIcon(ICONS.Gift, 45), 3, 0);
+            g_appBottom.Children.Add(btn_profile = new FontIcon(ICONS.Profile, 45), 4, 0);
 
 
             btn_home.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() =>
@@ -114,15 +114,15 @@ namespace Solrebex.Views
         public void SetActiveMenu(string icon)
         {
             ClearActiveMenu();
-            if (icon == "\uf015")
+            if (icon == ICONS.Home)
                 btn_home.TextColor = Color.FromHex(COLORS.Red);
-            if (icon == "\uf230")
+            if (icon == ICONS.FaceBook)
                 btn_fb.TextColor = Color.FromHex(COLORS.Red);
-            if (icon == "\uf007")
+            if (icon == ICONS.Profile)
                 btn_profile.TextColor = Color.FromHex(COLORS.Red);
-            if (icon == "\uf029")
+            if (icon == ICONS.QrCode)
                 btn_qrcode.TextColor = Color.FromHex(COLORS.Red);
-            if (icon == "\uf06B")
+            if (icon == ICONS.Gift)
                 btn_gift.TextColor = Color.FromHex(COLORS.Red);
         }
 

@@ -25,7 +25,7 @@ namespace Solrebex.Views
                 }
             });
 
-            SetActiveMenu("\uf230");
+            SetActiveMenu(ICONS.FaceBook);
         }
     }
 }

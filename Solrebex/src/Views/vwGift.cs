@@ -25,7 +25,7 @@ namespace Solrebex.Views
             scrl.Content = sl;
 
             SetAppContent(scrl);
-            SetActiveMenu("\uF06B");
+            SetActiveMenu(ICONS.Gift);
         }
 
         protected override void OnAppearing()

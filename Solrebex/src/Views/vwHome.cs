@@ -30,7 +30,7 @@ namespace Solrebex.Views
             sl = new StackLayout();
 
             SetAppContent(sl);
-            SetActiveMenu("\uF015");
+            SetActiveMenu(ICONS.Home);
             // Loading starts from the constructor, not OnAppearing, so returning to this page does
             // not refetch; vwHome(false) is built only to carry a scanner and loads nothing.
             if (loadData)

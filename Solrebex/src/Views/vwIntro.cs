@@ -28,7 +28,7 @@ namespace Solrebex.Views
                 };
 
                 mcol.Children.Add(
-                    new CustomButton("\uF230")
+                    new CustomButton(ICONS.FaceBook)
                     {
                         Text = "Lanjut dengan Facebook",
                         BgColor = COLORS.Blue,

@@ -107,7 +107,7 @@ namespace Solrebex.Views
             scrl.Content = sl;
 
             SetAppContent(scrl );
-            SetActiveMenu("\uF007");
+            SetActiveMenu(ICONS.Profile);
 
 
             // The shared header is replaced by a single logout button on this page only.

@@ -103,7 +103,7 @@ namespace Solrebex.Views
             var grid = new Grid() { };
             
             grid.Children.Add(zxing);
-            FontIcon btn_flash = new FontIcon("\uF0E7", 35) { Margin = 20, VerticalOptions = LayoutOptions.Start, HorizontalOptions = LayoutOptions.End };
+            FontIcon btn_flash = new FontIcon(ICONS.Bulb, 35) { Margin = 20, VerticalOptions = LayoutOptions.Start, HorizontalOptions = LayoutOptions.End };
             btn_flash.GestureRecognizers.Add(new TapGestureRecognizer()
             {
                 Command = new Command(() =>
