@@ -32,8 +32,6 @@ namespace Solrebex
         /// </summary>
         public async static Task<HttpResponseMessage> GetWebRequest(string url, int timeout = 10, bool requireAuth = false, bool allowAnonym = false)
         {
-            var cts = new System.Threading.CancellationTokenSource();
-
             try
             {
                 using (HttpClient handler = new HttpClient())

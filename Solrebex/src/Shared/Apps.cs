@@ -81,7 +81,6 @@ namespace Solrebex.Shared
 
                 if (res.StatusCode != HttpStatusCode.OK)
                 {
-                    var mm = res.GetResult();
                     var _error = JsonConvert.DeserializeObject<HttpClientErrorResponse>(res.GetResult());
 
                     if (_error.error == "Username atau password tidak sesuai.")
@@ -178,8 +177,7 @@ namespace Solrebex.Shared
 
                 if (res.StatusCode != HttpStatusCode.OK)
                 {
-                    var msg = res.GetResult();
-                    var err = JsonConvert.DeserializeObject<HttpClientErrorResponse>(msg);
+                    var err = JsonConvert.DeserializeObject<HttpClientErrorResponse>(res.GetResult());
                     await DisplayAlert("Info!", err.Message, "OK");
                     return false;
                 }

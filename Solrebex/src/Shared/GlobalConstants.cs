@@ -408,7 +408,7 @@ namespace Solrebex.Shared
 
             if (param.IsEnabled || param.Stock <= 0)
             {
-                ((CustomButton)actionStack.Children[1]).BackgroundColor = Color.FromHex(COLORS.Gray);
+                actionStack.Children[1].BackgroundColor = Color.FromHex(COLORS.Gray);
             }
 
 

@@ -140,7 +140,7 @@ namespace Solrebex.Views
 
         public void ClearActiveMenu()
         {
-            Color color = btn_qrcode.TextColor = btn_profile.TextColor = btn_home.TextColor = btn_gift.TextColor = btn_fb.TextColor = Color.FromHex(COLORS.White);
+            btn_qrcode.TextColor = btn_profile.TextColor = btn_home.TextColor = btn_gift.TextColor = btn_fb.TextColor = Color.FromHex(COLORS.White);
         }
 
 		public void SetAppContent(View v)

@@ -69,10 +69,9 @@ namespace Solrebex.Views
 
                     if (res.StatusCode != HttpStatusCode.OK)
                     {
-                        var result = res.GetResult();
                         // A refusal whose body is empty or not JSON shows the status's reason.
                         HttpClientErrorResponse jsonError = null;
-                        try { jsonError = JsonConvert.DeserializeObject<HttpClientErrorResponse>(result); } catch (JsonException) { }
+                        try { jsonError = JsonConvert.DeserializeObject<HttpClientErrorResponse>(res.GetResult()); } catch (JsonException) { }
 
                         await Apps.DisplayAlert("Oops!", jsonError?.Message ?? res.ReasonPhrase, "OK");
                         return;
@@ -81,7 +80,6 @@ namespace Solrebex.Views
                     Apps.LoginUser.FirstName = e_name.Text;
                     Apps.LoginUser.Contact = e_phone.Text;
                     Apps.LoginUser.Company = e_company.Text;
-                    var result2 = res.GetResult();
                     await Apps.DisplayAlert(MESSAGE.TITLE_SUCCESS, "Data telah disimpan", "OK");
                     // After saving, the stack is cleared and a fresh home page is built, which
                     // reloads the news.

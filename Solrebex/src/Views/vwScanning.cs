@@ -69,16 +69,13 @@ namespace Solrebex.Views
                         }
                         if (res.StatusCode != HttpStatusCode.OK)
                         {
-                            var msg = res.GetResult();
-                            var err = JsonConvert.DeserializeObject<HttpClientErrorResponse>(msg);
+                            var err = JsonConvert.DeserializeObject<HttpClientErrorResponse>(res.GetResult());
                             await DisplayAlert("Oops!", err.Message, "Ok");
                             await Navigation.PopAsync();
                             return;
                         }
 
-                        var msg1 = res.GetResult();
-
-                        var param_res = JsonConvert.DeserializeObject<QRResult>(msg1);
+                        var param_res = JsonConvert.DeserializeObject<QRResult>(res.GetResult());
                         if (Apps.LoginUser == null)
                             Apps.LoginUser = new AspNetUserProfile();
 

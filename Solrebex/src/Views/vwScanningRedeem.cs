@@ -78,8 +78,7 @@ namespace Solrebex.Views
                         }
                         if (res.StatusCode != HttpStatusCode.OK)
                         {
-                            var msg = res.GetResult();
-                            var err = JsonConvert.DeserializeObject<HttpClientErrorResponse>(msg);
+                            var err = JsonConvert.DeserializeObject<HttpClientErrorResponse>(res.GetResult());
                             await DisplayAlert("Oops!", err.Message, "OK");
                             App.Instance.ClearNavigationThenGotoPage(new vwHome(true));
                             return;

@@ -100,8 +100,7 @@ namespace Solrebex.Droid
 
             // Starts from the current flags and adds to them, so flags that were already set are
             // kept.
-            int originalUI = (int)decorView.SystemUiVisibility;
-            int uiOptions = originalUI;
+            int uiOptions = (int)decorView.SystemUiVisibility;
             uiOptions |= (int)SystemUiFlags.LayoutStable;
             uiOptions |= (int)SystemUiFlags.Immersive;
             uiOptions |= (int)SystemUiFlags.ImmersiveSticky;
