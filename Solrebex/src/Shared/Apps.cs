@@ -121,7 +121,7 @@ namespace Solrebex.Shared
             }            
         }
 
-        internal static async Task<bool> Redeem(Prize a,BasePage _view)
+        internal static async Task<bool> Redeem(Prize prize,BasePage _view)
         {
             try
             {
@@ -129,7 +129,7 @@ namespace Solrebex.Shared
 
                 var param = new RedeemPrize()
                 {
-                    IdPrize = a.Id,
+                    IdPrize = prize.Id,
                     Points = LoginUser.TotalPoint
                 };
 

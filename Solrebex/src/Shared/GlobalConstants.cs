@@ -258,13 +258,13 @@ namespace Solrebex.Shared
     /// </summary>
     public class NewsItem : Grid
     {
-        public NewsItem(Views.BaseAppPage _view, Headline a, bool details = false)
+        public NewsItem(Views.BaseAppPage _view, Headline headline, bool details = false)
         {
             var tapgesture = new TapGestureRecognizer
             {
                 Command = new Command(async () =>
                 {
-                    await _view.NavigateTo(new Views.vwNewsDetail(a));
+                    await _view.NavigateTo(new Views.vwNewsDetail(headline));
                 })
             };
 
@@ -276,15 +276,15 @@ namespace Solrebex.Shared
             {
                 BackgroundColor = Color.FromHex(COLORS.SoftGray),
                 Children = {
-                    new CustomImage(true) { Source = a.Code, HeightRequest = DeviceProperty.ScrW * 9 / 16 , Margin = 0},
-                    new Label{Text = a.Title, Style = Application.Current.Resources["labelHeader"] as Style, HorizontalTextAlignment = TextAlignment.Start,
+                    new CustomImage(true) { Source = headline.Code, HeightRequest = DeviceProperty.ScrW * 9 / 16 , Margin = 0},
+                    new Label{Text = headline.Title, Style = Application.Current.Resources["labelHeader"] as Style, HorizontalTextAlignment = TextAlignment.Start,
                         HorizontalOptions = LayoutOptions.Start, Margin = mainmargin },
 
-                    new Label{Text = a.PublishDate.GetValueOrDefault().ToRelativeDateString(), HorizontalOptions = LayoutOptions.Start,
+                    new Label{Text = headline.PublishDate.GetValueOrDefault().ToRelativeDateString(), HorizontalOptions = LayoutOptions.Start,
                         HorizontalTextAlignment = TextAlignment.Start,
                      Style = Application.Current.Resources["labelSmall"] as Style, Margin = new Thickness(20, 0, 20, 0)},
 
-                    new Label{Text = details ? a.Content: a.Content.Limit(20), HorizontalTextAlignment = TextAlignment.Start,  HorizontalOptions = LayoutOptions.Start, Margin = new Thickness(20, 5, 20,10)},
+                    new Label{Text = details ? headline.Content: headline.Content.Limit(20), HorizontalTextAlignment = TextAlignment.Start,  HorizontalOptions = LayoutOptions.Start, Margin = new Thickness(20, 5, 20,10)},
                 }
             };
 

@@ -66,18 +66,18 @@ namespace Solrebex.Views
                 return;
             }
 
-            var users = JsonConvert.DeserializeObject<CartModel>(res.GetResult());
+            var cart = JsonConvert.DeserializeObject<CartModel>(res.GetResult());
 
             // Copying the server totals into the shared login user before UpdatePoinInfo makes the
             // point display match this response.
-            Apps.LoginUser.TotalPoint = users.User.TotalPoint;
-            Apps.LoginUser.RedeemPoint = users.User.RedeemPoint;
-            Apps.LoginUser.ItemsCollected = users.User.ItemsCollected;
+            Apps.LoginUser.TotalPoint = cart.User.TotalPoint;
+            Apps.LoginUser.RedeemPoint = cart.User.RedeemPoint;
+            Apps.LoginUser.ItemsCollected = cart.User.ItemsCollected;
             UpdatePoinInfo();
 
-            foreach (var up in users.Prizes)
+            foreach (var prize in cart.Prizes)
             {
-                this.sl.Children.Add(new GiftItem(up, this));
+                this.sl.Children.Add(new GiftItem(prize, this));
 
 
             }

@@ -70,7 +70,7 @@ namespace Solrebex.Views
             e_password.Entry.IsPassword = true;
             this.e_email.Entry.Keyboard = Keyboard.Email;
 
-            var btmail = new CustomButton("")
+            var btforgot = new CustomButton("")
             {
                 Text = "Lupa Password?",
 
@@ -82,9 +82,9 @@ namespace Solrebex.Views
 
                 })
             };
-            btmail.Label.TextColor = Color.FromHex(COLORS.Black);
-            btmail.BackgroundColor = Color.Transparent;
-            sl.Children.Add(btmail);
+            btforgot.Label.TextColor = Color.FromHex(COLORS.Black);
+            btforgot.BackgroundColor = Color.Transparent;
+            sl.Children.Add(btforgot);
 
             this.SetContent(sl);
         }

@@ -10,10 +10,10 @@ namespace Solrebex.Views
     /// </summary>
     public class vwNewsDetail : BasePage
     {
-        public vwNewsDetail(Headline a) : base(false, false)
+        public vwNewsDetail(Headline headline) : base(false, false)
         {
             // A null owner and the true flag make NewsItem render the detailed form.
-            var news = new NewsItem(null, a, true);
+            var news = new NewsItem(null, headline, true);
             ScrollView sl = new ScrollView()
             {
             };

@@ -86,7 +86,7 @@ namespace Solrebex.Views
                     App.Instance.ClearNavigationThenGotoPage(new vwHome());
                 })
             });
-            var btmail = new CustomButton("")
+            var btreset = new CustomButton("")
             {
                 Text = "Reset password",
 
@@ -96,9 +96,9 @@ namespace Solrebex.Views
 
                 })
             };
-            btmail.BackgroundColor = Color.Transparent;
-            btmail.Label.TextColor = Color.FromHex(COLORS.Black);
-            sl.Children.Add(btmail);
+            btreset.BackgroundColor = Color.Transparent;
+            btreset.Label.TextColor = Color.FromHex(COLORS.Black);
+            sl.Children.Add(btreset);
 
             var scrl = new ScrollView();
            

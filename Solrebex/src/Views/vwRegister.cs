@@ -77,13 +77,13 @@ namespace Solrebex.Views
                 e_password.IsVisible = false;
             }
 
-            var s_kategori = new ScrollView()
+            var scrl = new ScrollView()
             {
                 Margin = new Thickness(0, 0, -5, 0)
             };
             content.Margin = new Thickness(0,  0, 5, 0);           
-            s_kategori.Content = content;           
-            SetContent(s_kategori);           
+            scrl.Content = content;           
+            SetContent(scrl);           
         }
 
         public CustomEntry e_email { get; private set; }
