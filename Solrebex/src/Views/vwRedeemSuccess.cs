@@ -21,7 +21,7 @@ namespace Solrebex.Views
                         Text = "Selesai", Command = new Command(
                         ()=> 
                         { App.Instance.ClearNavigationThenGotoPage(new vwHome(true)); }),
-                        WidthRequest = 100,HorizontalOptions = LayoutOptions.Center,
+                        WidthRequest = Apps.BACK_BUTTON_WIDTH,HorizontalOptions = LayoutOptions.Center,
                         Margin = new Thickness(0,50,0,0)
                     }
                 }
